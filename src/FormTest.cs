@@ -544,47 +544,11 @@ namespace MarkDocuments
                 }
             };
 
-            // The tagging runs on the UI thread and this handler waits for it, so the form does
-            // not respond until it returns.
-            TaggerInput input = new TaggerInput(txtDocumentFileName.Text.Trim(), txtOutputDocumentFileName.Text.Trim());
-            TaggerOutput tOutput = DoTaggingDocument(input, MarkDocuments.Program.TagOptions);
-
-            if (tOutput.Error != null)
-                MessageBox.Show("Xuất hiện lỗi " + tOutput.Error.Message);
-            else
-            {
-                // Hiện kết quả:
-                TaggerOutput oTaggerOutput = tOutput;
-                // Same formatting as the completed handler, e.g. 125000 gives "2m 5s".
-                int result = Convert.ToInt32(oTaggerOutput.TotalWorkingTime);
-                String stTotalWorkingTime = "";
-
-                if (result < 1000)
-                    stTotalWorkingTime = string.Format("{0}ms", result);
-                else if (result < 60 * 1000)
-                    stTotalWorkingTime = string.Format("{0}s", result / 1000);
-                else if (result < 60 * 60 * 1000)
-                {
-                    int seconds = result / 1000;
-                    int minutes = seconds / 60;
-                    int seconds_remain = seconds % 60;
-
-                    stTotalWorkingTime = string.Format("{0}m {1}s", minutes, seconds_remain);
-                }
-                else
-                {
-                    TimeSpan span = new TimeSpan(0, 0, 0, 0, result);
-                    stTotalWorkingTime = string.Format("{0}m {1}s", (int)span.TotalMinutes, span.Seconds);
-                }
-
-                string stErrors = oTaggerOutput.TotalErrors;
-
-                if (string.IsNullOrEmpty(stErrors))
-                    MessageBox.Show(string.Format("Đã chuyển đổi thành công trong {0}", stTotalWorkingTime));
-                else
-                    MessageBox.Show(string.Format("Đã chuyển đổi xong trong {0}\nChi tiết lỗi: {1}", stTotalWorkingTime, stErrors));
-                lblProgress.Text = "";
-            }
+            // Cleared again by the completed handler; btnCancel.Tag lets "Bỏ qua" stop the run.
+            btnProcess.Enabled = false;
+            btnCancel.Enabled = true;
+            btnCancel.Tag = worker;
+            worker.RunWorkerAsync(new TaggerInput(txtDocumentFileName.Text.Trim(), txtOutputDocumentFileName.Text.Trim()));
         }
 
         /// <summary>
@@ -992,33 +956,6 @@ namespace MarkDocuments
             {
                 richTextBox1.Text = "Lỗi " + exc;
             }
-        }
-
-        /// <summary>
-        /// Inserts text before the first non-whitespace character, e.g. "  Câu 1" inserts at
-        /// position 2. For empty text the insert is made without a position.
-        /// </summary>
-        private void InsertTextBeforeFirstVisibleChar(ref Paragraph par, String text)
-        {
-            string parText = par.Text;
-            if(parText == ""){
-                par.InsertText(text, false);
-                return;
-            }
-            int nPos = 0;
-            for (; nPos <= parText.Length - 1; nPos++)
-            {
-                char chr = parText[nPos];
-                if ((chr == ' ' || chr == '\t' || chr == '\r' || chr == '\n') == false)
-                    break;
-            }
-
-            // Text that is all whitespace clamps to the last index, e.g. "   " gives 2, so the
-            // insert lands before the final whitespace character.
-            if (nPos > parText.Length - 1)
-                nPos = parText.Length - 1;
-
-            par.InsertText(nPos, text, false);
         }
 
         /// <summary>
