@@ -112,7 +112,7 @@ namespace MarkDocuments
             // Should format as a sentence. No more additional text behind.
             //
             int iIndex = -1;
-            for (int i = KHOI.Length - 1; i < stText.Length; i++)
+            for (int i = KHOI.Length; i < stText.Length; i++)
             {
                 if (SEP.Contains(stText[i]))
                 {
@@ -123,7 +123,7 @@ namespace MarkDocuments
 
             if (iIndex < 0)
             {
-                return true;
+                iIndex = stText.Length;
             }
 
             stText = stText.Substring(0, iIndex);
@@ -161,7 +161,7 @@ namespace MarkDocuments
             // Should format as a sentence. No more additional text behind.
             //
             int iIndex = -1;
-            for (int i = CAU.Length - 1; i < stText.Length; i++)
+            for (int i = CAU.Length; i < stText.Length; i++)
             {
                 if (SEP.Contains(stText[i]))
                 {
@@ -172,7 +172,7 @@ namespace MarkDocuments
 
             if (iIndex < 0)
             {
-                return true;
+                iIndex = stText.Length;
             }
 
             stText = stText.Substring(0, iIndex);

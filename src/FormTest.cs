@@ -99,7 +99,7 @@ namespace MarkDocuments
 
         /// <summary>
         /// Needs the text, trimmed of tabs and spaces only, to start with KHOI. Everything before
-        /// the first SEP character, counted from the prefix's last position on, must be in
+        /// the first SEP character after the prefix, or the whole text without one, must be in
         /// KHOI_CHARS. The comparison is case-sensitive, so callers upper-case first. Text shorter
         /// than the prefix returns false.
         /// </summary>
@@ -109,10 +109,10 @@ namespace MarkDocuments
             if (stText.StartsWith(KHOI) == false)
                 return false;
             int endOfLinePos = -1;
-            for (int i = KHOI.Length - 1; i < stText.Length; i++)
+            for (int i = KHOI.Length; i < stText.Length; i++)
                 if (SEP.Contains(stText[i])) { endOfLinePos = i; break; }
             if (endOfLinePos < 0)
-                return true;
+                endOfLinePos = stText.Length;
             stText = stText.Substring(0, endOfLinePos);
             for (int i = 0; i < stText.Length; i++)
                 if (KHOI_CHARS.Contains(stText[i]) == false)
@@ -130,10 +130,10 @@ namespace MarkDocuments
             if (stText.StartsWith(CAU) == false)
                 return false;
             int endOfLinePos = -1;
-            for (int i = CAU.Length - 1; i < stText.Length; i++)
+            for (int i = CAU.Length; i < stText.Length; i++)
                 if (SEP.Contains(stText[i])) { endOfLinePos = i; break; }
             if (endOfLinePos < 0)
-                return true;
+                endOfLinePos = stText.Length;
             stText = stText.Substring(0, endOfLinePos);
             for (int i = 0; i < stText.Length; i++)
                 if (CAU_CHARS.Contains(stText[i]) == false)
