@@ -342,7 +342,7 @@ namespace MarkDocuments
                     }
 
                     // Chèn phần đuôi:
-                    Paragraph beginOfAnswerParagraph = selectedQuestionParagraphs[selectedQuestionParagraphs.Count - 1];
+                    Paragraph beginOfAnswerParagraph = paragraphs[dapAnStartIndex - 1];
                     beginOfAnswerParagraph.AppendLine(option.CauHoi_End);
                     beginOfAnswerParagraph.AppendLine(option.KhoiCauHoi_End);
                     beginOfAnswerParagraph.AppendLine(option.PhanCauHoi_End);
@@ -750,10 +750,11 @@ namespace MarkDocuments
                     }
 
                     // Chèn phần đuôi:
-                    Paragraph beginOfAnswerParagraph = selectedQuestionParagraphs[selectedQuestionParagraphs.Count - 1];
-                    // The tail goes on the last detected question or block paragraph and closes in
-                    // the order question, block, section, mirroring the opening tags. If no
-                    // question or block was found, the index -1 throws and the run returns Error.
+                    Paragraph beginOfAnswerParagraph = paragraphs[dapAnStartIndex - 1];
+                    // The tail goes on the paragraph just before the answer heading, so the last
+                    // question's lines stay inside its tags, and closes in the order question,
+                    // block, section, mirroring the opening tags. With the heading first in the
+                    // document the index -1 throws and the run returns Error.
                     beginOfAnswerParagraph.AppendLine(option.CauHoi_End);
                     beginOfAnswerParagraph.AppendLine(option.KhoiCauHoi_End);
                     beginOfAnswerParagraph.AppendLine(option.PhanCauHoi_End);
