@@ -39,6 +39,11 @@ namespace MarkDocuments
         /// Separator placed between tags that are joined into one inserted string.
         /// </summary>
         private static string NEWLINE = " \n";
+        /// <summary>
+        /// The worker reports every PROGRESS_STEP-th paragraph only. A report for each one floods
+        /// the UI thread, so the window would neither repaint nor take a click until the run ends.
+        /// </summary>
+        private static int PROGRESS_STEP = 100;
 
         /// <summary>
         /// Read once when the type is first initialized, on whichever thread touches it first.
@@ -189,16 +194,21 @@ namespace MarkDocuments
                     int dapAnStartIndex = -1;
                     for (int i = 0; i < nTotalParagraph; i++)
                     {
-                        // Cancelling returns without setting Result or saving the output.
+                        // Cancelling marks the run cancelled and returns without setting Result or
+                        // saving the output.
                         if (oWorker.CancellationPending)
+                        {
+                            oE.Cancel = true;
                             return;
+                        }
 
                         Paragraph paragraph = paragraphs[i];
                         string stText = paragraph.Text
                             .Trim(new char[] { '\r', '\n', '\t', ' ' })
                             .ToUpper();
 
-                        oWorker.ReportProgress(0, String.Format("I/ Nhận diện câu hỏi/đáp án {0}/{1}.", i + 1, nTotalParagraph));
+                        if (i % PROGRESS_STEP == 0)
+                            oWorker.ReportProgress(0, String.Format("I/ Nhận diện câu hỏi/đáp án {0}/{1}.", i + 1, nTotalParagraph));
 
                         if (stText == PHAN_DAP_AN)
                         {
@@ -216,8 +226,12 @@ namespace MarkDocuments
                     for (int i = dapAnStartIndex; i < nTotalParagraph; i++)
                     {
                         if (oWorker.CancellationPending)
+                        {
+                            oE.Cancel = true;
                             return;
-                        oWorker.ReportProgress(0, String.Format("I/ Nhận diện câu hỏi/đáp án {0}/{1}.(*)", i + 1, nTotalParagraph));
+                        }
+                        if (i % PROGRESS_STEP == 0)
+                            oWorker.ReportProgress(0, String.Format("I/ Nhận diện câu hỏi/đáp án {0}/{1}.(*)", i + 1, nTotalParagraph));
                         selectedAnswerParagraphs.Add(paragraphs[i]);
                     }
 
@@ -256,9 +270,13 @@ namespace MarkDocuments
                     {
 
                         if (oWorker.CancellationPending)
+                        {
+                            oE.Cancel = true;
                             return;
+                        }
 
-                        oWorker.ReportProgress(0, String.Format("II/ Bổ sung thẻ cho câu hỏi {0}/{1}.", i + 1, numberOfSelectedQuestionParagraphs));
+                        if (i % PROGRESS_STEP == 0)
+                            oWorker.ReportProgress(0, String.Format("II/ Bổ sung thẻ cho câu hỏi {0}/{1}.", i + 1, numberOfSelectedQuestionParagraphs));
 
                         // Lấy đoạn phù hợp
                         Paragraph paragraph = selectedQuestionParagraphs[i];
@@ -366,9 +384,13 @@ namespace MarkDocuments
                     {
 
                         if (oWorker.CancellationPending)
+                        {
+                            oE.Cancel = true;
                             return;
+                        }
 
-                        oWorker.ReportProgress(0, String.Format("III/Bổ sung thẻ cho đáp án {0}/{1}.", i + 1, numberOfSelectedAnswerParagraphs));
+                        if (i % PROGRESS_STEP == 0)
+                            oWorker.ReportProgress(0, String.Format("III/Bổ sung thẻ cho đáp án {0}/{1}.", i + 1, numberOfSelectedAnswerParagraphs));
 
                         // Lấy đoạn phù hợp
                         Paragraph paragraph = selectedAnswerParagraphs[i];
@@ -497,8 +519,8 @@ namespace MarkDocuments
                 btnCancel.Tag = null;
                 btnProcess.Enabled = true;
 
-                // DoWork returns on cancellation without setting Cancel, so Cancelled stays false;
-                // checking CancellationPending catches that case.
+                // DoWork sets Cancel when it stops on a cancellation, since not every runtime keeps
+                // CancellationPending set until this handler runs (Mono clears it before).
                 if (oE.Cancelled || oWorker.CancellationPending)
                 {
                     MessageBox.Show("Quá trình chuyển đổi bị bỏ qua bởi người dùng");
