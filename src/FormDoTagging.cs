@@ -258,6 +258,9 @@ namespace MarkDocuments
             };
             bw.RunWorkerCompleted += delegate(object oSender, RunWorkerCompletedEventArgs oE)
             {
+                // The stop click disabled btnStart, so that marks a stopped run. CancellationPending
+                // is already cleared when this event is raised.
+                bool bStopped = !this.btnStart.Enabled;
                 this.picBusy.Visible = false;
                 this.lblProgress.Visible = false;
                 this.btnStart.Enabled = true;
@@ -266,9 +269,9 @@ namespace MarkDocuments
                 this.btnClose.Enabled = true;
 
                 // DoWork breaks out of its loop without setting Cancel, so Cancelled stays false
-                // and CancellationPending is what marks a cancelled run. Result still holds the
-                // counts of the files finished before the stop.
-                if (bw.CancellationPending || oE.Cancelled)
+                // and bStopped is what marks a cancelled run. Result still holds the counts of the
+                // files finished before the stop.
+                if (bStopped || oE.Cancelled)
                 {
                     if (oE.Result == null)
                         MessageBox.Show("Đã huỷ ngang bởi người dùng");
