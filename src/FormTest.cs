@@ -1188,8 +1188,8 @@ namespace MarkDocuments
             string text = @"		Câu 1.1 (2 điểm):";
             // The sample is mixed case and is not upper-cased, and the prefix test is
             // case-sensitive, so this shows False.
-            bool samsmu = laBatDauCau(text.TrimStart(new char[] { ' ' }));
-            MessageBox.Show(samsmu.ToString());
+            bool bIsBeginQuestion = laBatDauCau(text.TrimStart(new char[] { ' ' }));
+            MessageBox.Show(bIsBeginQuestion.ToString());
         }
 
         #region Windows Form Designer generated code
