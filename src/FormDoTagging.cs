@@ -209,9 +209,9 @@ namespace MarkDocuments
                 return;
             }
 
-            bool bWriteOutputAtTheSameOutputFolder = this.radWriteOutputAtTheSameInputFolder.Checked;
+            bool bWriteOutputAtTheSameInputFolder = this.radWriteOutputAtTheSameInputFolder.Checked;
             string stOutputFolder = this.tbxOutputFolder.Text.Trim();
-            if (!bWriteOutputAtTheSameOutputFolder)
+            if (!bWriteOutputAtTheSameInputFolder)
             {
                 // Checked only for the custom-folder choice, and before any task is touched.
                 if (string.IsNullOrEmpty(stOutputFolder) || !Directory.Exists(stOutputFolder))
@@ -237,7 +237,7 @@ namespace MarkDocuments
                 // For example, "exam.docx" becomes "exam-TAG.docx", so the input is never
                 // overwritten.
                 string stOutputFilenameOnly = string.Format("{0}-TAG{1}", stFilenameNoExtension, stFileExtension);
-                if (bWriteOutputAtTheSameOutputFolder)
+                if (bWriteOutputAtTheSameInputFolder)
                     oTTask.OutputFilename = Path.Combine(finfo.Directory.FullName, stOutputFilenameOnly);
                 else
                     oTTask.OutputFilename = Path.Combine(stOutputFolder, stOutputFilenameOnly);
@@ -342,11 +342,11 @@ namespace MarkDocuments
                         //
 
                         List<Paragraph> Paragraphs = document.Paragraphs;
-                        int cPararaphs = Paragraphs.Count;
+                        int cParagraphs = Paragraphs.Count;
 
                         List<Paragraph> lstDeQues = new List<Paragraph>();
                         int detach_answer_section_at = -1;
-                        for (int i0 = 0; i0 < cPararaphs; i0++)
+                        for (int i0 = 0; i0 < cParagraphs; i0++)
                         {
                             Paragraph paragraph = Paragraphs[i0];
                             string stText = paragraph.Text.Trim('\r', '\n', '\t', ' ').ToUpper();
@@ -383,7 +383,7 @@ namespace MarkDocuments
                         {
                             // Starts at the heading itself, so the heading is the first item and
                             // receives the section tags below.
-                            for (int i0 = detach_answer_section_at; i0 < cPararaphs; i0++)
+                            for (int i0 = detach_answer_section_at; i0 < cParagraphs; i0++)
                             {
                                 lstAnswers.Add(Paragraphs[i0]);
                             }
@@ -513,7 +513,7 @@ namespace MarkDocuments
                         // Đánh dấu đáp án
                         //
 
-                        bool previous_p_first_answer_of_block = true;
+                        bool is_first_block_of_answers = true;
                         // Reset at every KHỐI in the answer section. Cleared by the first CÂU
                         // after it.
                         bool p_first_answer_of_block = true;
@@ -556,7 +556,7 @@ namespace MarkDocuments
                                 {
                                     p_first_answer_of_block = true;
 
-                                    if (!previous_p_first_answer_of_block)
+                                    if (!is_first_block_of_answers)
                                     {
                                         // The answer before a new block is closed on the paragraph
                                         // three above the block heading, so each block is expected
@@ -581,7 +581,7 @@ namespace MarkDocuments
                                         }
                                     }
 
-                                    previous_p_first_answer_of_block = false;
+                                    is_first_block_of_answers = false;
                                 }
                                 else
                                 {
@@ -630,10 +630,10 @@ namespace MarkDocuments
                         }
 
                         //PRINT TAG FOR THE LAST
-                        int lengthP = lstAnswers.Count - 3;
-                        if (0 <= lengthP && lengthP <= lstAnswers.Count - 1)
+                        int indexOfLastAnswerParagraph = lstAnswers.Count - 3;
+                        if (0 <= indexOfLastAnswerParagraph && indexOfLastAnswerParagraph <= lstAnswers.Count - 1)
                         {
-                            Paragraph p = lstAnswers[lengthP];
+                            Paragraph p = lstAnswers[indexOfLastAnswerParagraph];
                             p.Append(oTagOption.DapAn_End);
                         }
 
@@ -690,7 +690,7 @@ namespace MarkDocuments
             oE.Result = string.Format("   - Số tệp thành công: {0}\n   - Số tệp có cảnh báo: {1}\n   - Số tệp lỗi: {2}", result_success, result_warnings, result_errors);
         }
 
-        private void FormDoTagging2_FormClosing(object sender, FormClosingEventArgs e)
+        private void FormDoTagging_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Closing is refused while a worker is running. Tag is cleared only in
             // RunWorkerCompleted.
@@ -842,10 +842,10 @@ namespace MarkDocuments
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
-            this.Name = "FormDoTagging2";
+            this.Name = "FormDoTagging";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Thuc hien danh dau...";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormDoTagging2_FormClosing);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormDoTagging_FormClosing);
             ((System.ComponentModel.ISupportInitialize)(this.picBusy)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
