@@ -361,9 +361,8 @@ namespace MarkDocuments
                                 break;
                             }
 
-                            // Same as laBatDauCau || laBatDauKhoi: only block and question
-                            // headings are kept for tagging.
-                            if (!(!laBatDauCau(stText) && !laBatDauKhoi(stText)))
+                            // Only block and question headings are kept for tagging.
+                            if (laBatDauCau(stText) || laBatDauKhoi(stText))
                             {
                                 //
                                 // Collect to be tagged paragraphs
@@ -413,8 +412,6 @@ namespace MarkDocuments
                                 break;
                             }
                         }
-
-                        int nExamPoints = lstDeQues.Count;
 
 
                         //
@@ -519,7 +516,6 @@ namespace MarkDocuments
                         bool p_first_answer_of_block = true;
                         int p_nQuestionsFound = 0;
 
-                        int nAnswerParagraphs = lstAnswers.Count;
                         for (int i0 = 0; i0 < lstAnswers.Count; i0++) //for every p in answers section
                         {
                             Paragraph paragraph = lstAnswers[i0];

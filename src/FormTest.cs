@@ -673,9 +673,6 @@ namespace MarkDocuments
                     #region Xử lí các câu hỏi
 
 
-                    // Số lượng câu hỏi
-                    int numberOfSelectedQuestionParagraphs = selectedQuestionParagraphs.Count;
-
                     // Câu hỏi có phải đầu tiên không
                     bool bIsFirstGroup = true;
 
@@ -795,7 +792,6 @@ namespace MarkDocuments
                     // Số thứ tự đáp án
                     int iNumberOfAnswers = 0;
 
-                    int numberOfSelectedAnswerParagraphs = selectedAnswerParagraphs.Count;
                     for (int i = 0; i < selectedAnswerParagraphs.Count; i++)
                     {
 
